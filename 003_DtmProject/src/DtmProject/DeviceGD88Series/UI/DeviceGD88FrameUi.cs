@@ -210,15 +210,7 @@ namespace DeviceGD88Series.UI
             }
 
             string result = this._UDtmUIConnector.ShowUserDialog(strMessageBoxDetail);
-
-            FDTUserMessageRoot fdtUserMessageRoot = Serializer<FDTUserMessageRoot>.Deserialize(result);
-            ResultMessage replyData = ResultMessage.SystemError;
-            if (fdtUserMessageRoot != null && fdtUserMessageRoot.FDTUserMessage != null)
-            {
-                replyData = fdtUserMessageRoot.FDTUserMessage.ResultMessage;
-            }
-
-            return (MessageBoxResult)replyData;
+            return (MessageBoxResult)Enum.Parse(typeof(MessageBoxResult), result);
         }
         public MessageBoxResult ShowMessageBox(string messageBoxText, string caption, uDPI.Common.MessageButtons button, uDPI.Common.MessageType messageType)
         {
