@@ -55,7 +55,7 @@ namespace DeviceGD88Series.DTMBO
             _Log = new Logger("DTMBO", logFolder);
             _JobManager = new AsyncJobManager();
 
-            string dtmFolder = Path.GetDirectoryName(typeof(DeviceGD88Dtm).Assembly.Location);
+            string dtmFolder = Path.GetDirectoryName(new Uri(typeof(DeviceGD88Dtm).Assembly.CodeBase).LocalPath);
             _Device = DeviceFactory.CreateServerDevice(new AssemblyPackageInformation("DeviceGD88Series.Package", "1.0.0.0", "FA0B4E829BD7C69C", dtmFolder), _Log);
             if (_Device == null)
             {
