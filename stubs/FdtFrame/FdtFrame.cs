@@ -206,14 +206,16 @@ namespace FdtFrame
             using (_Window = new Form { Text = menu, ClientSize = control.Size })
             {
                 _Window.Controls.Add(control);
-                if (!control.Init(invokeId, menu, Dtm))
+                if (control.Init(invokeId, menu, Dtm))
+                {
+                    _Output.WriteLine("open: " + menu);
+                    _Window.ShowDialog();
+                    control.PrepareToRelease();
+                }
+                else
                 {
                     _Output.WriteLine("open: the DTM UI failed for the menu " + menu);
-                    return;
                 }
-                _Output.WriteLine("open: " + menu);
-                _Window.ShowDialog();
-                control.PrepareToRelease();
             }
             _Window = null;
         }
