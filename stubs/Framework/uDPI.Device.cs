@@ -128,21 +128,18 @@ namespace uDPI.Device
         }
     }
 
+    /// <summary>
+    /// Where the package assembly is; the stand-in loads it by name from its path.
+    /// </summary>
     public class AssemblyPackageInformation
     {
         public AssemblyPackageInformation(string name, string version, string publicKeyToken, string path)
         {
             Name = name;
-            Version = version;
-            PublicKeyToken = publicKeyToken;
             Path = path;
         }
 
         public string Name { get; private set; }
-
-        public string Version { get; private set; }
-
-        public string PublicKeyToken { get; private set; }
 
         public string Path { get; private set; }
     }

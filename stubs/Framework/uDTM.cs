@@ -76,20 +76,14 @@ namespace uDTM.Common.JobManager
     public abstract class Job
     {
         protected IAsyncResult _AsyncResult = new AsyncOperation<object>();
-        protected IJobManager _JobManager;
 
         protected Job(IJobManager jobManager)
-            : this(Guid.NewGuid(), jobManager)
         {
         }
 
         protected Job(Guid jobId, IJobManager jobManager)
         {
-            JobId = jobId;
-            _JobManager = jobManager;
         }
-
-        public Guid JobId { get; private set; }
 
         internal IAsyncResult AsyncResult { get { return _AsyncResult; } }
 
