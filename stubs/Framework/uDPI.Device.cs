@@ -198,6 +198,8 @@ namespace uDPI.Device
     /// </summary>
     public static class DeviceFactory
     {
+        private static readonly object _LoadLock = new object();
+
         public static IClientDevice CreateDevice(int languageId, string name, AssemblyPackageInformation package, IFrameUi frameUi)
         {
             if (package == null || frameUi == null)
@@ -220,7 +222,10 @@ namespace uDPI.Device
             assembly = null;
             try
             {
-                assembly = Assembly.LoadFrom(Path.Combine(package.Path, package.Name + ".dll"));
+                lock (_LoadLock)
+                {
+                    assembly = Assembly.LoadFrom(Path.Combine(package.Path, package.Name + ".dll"));
+                }
                 using (Stream stream = assembly.GetManifestResourceStream(package.Name + ".xml"))
                 using (StreamReader reader = new StreamReader(stream))
                 {
