@@ -74,15 +74,18 @@ namespace DeviceGD88Series.Tests
         }
 
         [Fact]
-        public void AuditTrail_OfParameterChangeReachesFrame()
+        public void AuditTrail_OfEachParameterChangeReachesFrame()
         {
             DeviceGD88FrameUi frameUi = new DeviceGD88FrameUi(CreateFrame(string.Empty).Dtm, _Log);
 
             frameUi.NotifyAuditTrailEvents(new DpiList<AuditTrailNotification> { new ParameterChangeNotification {
                 BeforeChange = new ReadResult { Name = "Damping_value", Value = 2f },
-                AfterChange = new ReadResult { Name = "Damping_value", Value = 3.5f } } }, "Damping changed", true);
+                AfterChange = new ReadResult { Name = "Damping_value", Value = 3.5f } }, new ParameterChangeNotification {
+                BeforeChange = new ReadResult { Name = "PV_unit", Value = (byte)0 },
+                AfterChange = new ReadResult { Name = "PV_unit", Value = (byte)1 } } }, "Setup changed", true);
 
-            Assert.Contains("audit trail: Damping changed\n  Damping_value: Name: Damping_value & Value: 2 -> Name: Damping_value & Value: 3.5", _Output.ToString().Replace("\r", ""));
+            Assert.Contains("audit trail: Setup changed\n  Damping_value: Name: Damping_value & Value: 2 -> Name: Damping_value & Value: 3.5\n" +
+                "audit trail: Setup changed\n  PV_unit: Name: PV_unit & Value: 0 -> Name: PV_unit & Value: 1", _Output.ToString().Replace("\r", ""));
         }
 
         [Theory]
@@ -91,6 +94,12 @@ namespace DeviceGD88Series.Tests
         public void IsObserver_FollowsFrameUser(UserLevel userLevel, bool isObserver)
         {
             Assert.Equal(isObserver, new DeviceGD88FrameUi(CreateFrame(string.Empty, userLevel).Dtm, _Log).IsObserver());
+        }
+
+        [Fact]
+        public void IsObserver_FalseBeforeFrameGivesUser()
+        {
+            Assert.False(new DeviceGD88FrameUi(new DeviceGD88Dtm(), _Log).IsObserver());
         }
 
         [Fact]

@@ -33,13 +33,13 @@ namespace DeviceGD88Series.Tests
         }
 
         [Fact]
-        public void Write_UnparsableValueGivesErrorItem_UnexportedIdFailsRequest()
+        public void Write_UnparsableValueGivesErrorItem_UnexportedIdGivesItemNotFound()
         {
             _Frame.Execute("write Damping Float abc");
             _Frame.Execute("write Model String TELRANOR-K88 Serial String 42");
 
             Assert.Contains("  Damping ValueNotValidAndGeneralCommunicationError Device return statusCode Bad, Message No value to write to Damping_value", _Output.ToString());
-            Assert.EndsWith("write: request refused", _Output.ToString().Trim());
+            Assert.EndsWith("  Model ValidAndOK TELRANOR-K88\n  Serial Bad Item not found", _Output.ToString().Replace("\r", "").Trim());
         }
     }
 }

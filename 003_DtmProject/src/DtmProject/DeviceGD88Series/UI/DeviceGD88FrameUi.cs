@@ -73,13 +73,13 @@ namespace DeviceGD88Series.UI
         {
             FdtAuditTrail fdtAuditTrail = new FdtAuditTrail();
 
-            AuditTrailEvent auditTrailEvent = new AuditTrailEvent();
-            auditTrailEvent.Descriptor = additionalDescription;
-
             foreach (AuditTrailNotification auditTrailNotification in auditTrailNotifications)
             {
                 if (auditTrailNotification != null)
                 {
+                    AuditTrailEvent auditTrailEvent = new AuditTrailEvent();
+                    auditTrailEvent.Descriptor = additionalDescription;
+
                     AuditTrailVariableEvent auditTrailVariableEvent = null;
                     AuditTrailFunctionEvent auditTrailFunctionEvent = null;
 
@@ -125,17 +125,18 @@ namespace DeviceGD88Series.UI
 
                         auditTrailEvent.AuditTrailFunctionEvent = auditTrailFunctionEvent;
                     }
+
+                    fdtAuditTrail.AuditTrailEvent = auditTrailEvent;
+                    string strAuditTrailEvents = fdtAuditTrail.ToString();
+
+                    if (string.IsNullOrEmpty(strAuditTrailEvents))
+                    {
+                        _Log.Error("DeviceDtmGD88FrameUi::NotifyAuditTrailEvents:Unable to invoke audit trail event, failed to serialize the fdtAuditTrailEvent");
+                        return;
+                    }
+                    _UDtmUIConnector?.LogAuditTrailEvent(strAuditTrailEvents);
                 }
             }
-            fdtAuditTrail.AuditTrailEvent = auditTrailEvent;
-            string strAuditTrailEvents = fdtAuditTrail.ToString();
-
-            if (string.IsNullOrEmpty(strAuditTrailEvents))
-            {
-                _Log.Error("DeviceDtmGD88FrameUi::NotifyAuditTrailEvents:Unable to invoke audit trail event, failed to serialize the fdtAuditTrailEvent");
-                return;
-            }
-            _UDtmUIConnector?.LogAuditTrailEvent(strAuditTrailEvents);
         }
 
         /// <summary>
@@ -158,6 +159,10 @@ namespace DeviceGD88Series.UI
             }
 
             string result = this._UDtmUIConnector.ShowUserDialog(strMessageBoxDetail);
+            if (string.IsNullOrEmpty(result))
+            {
+                return uDPI.Common.MessageBoxResult.SystemError;
+            }
             return (MessageBoxResult)Enum.Parse(typeof(MessageBoxResult), result);
         }
 
@@ -210,6 +215,10 @@ namespace DeviceGD88Series.UI
             }
 
             string result = this._UDtmUIConnector.ShowUserDialog(strMessageBoxDetail);
+            if (string.IsNullOrEmpty(result))
+            {
+                return uDPI.Common.MessageBoxResult.SystemError;
+            }
             return (MessageBoxResult)Enum.Parse(typeof(MessageBoxResult), result);
         }
         public MessageBoxResult ShowMessageBox(string messageBoxText, string caption, uDPI.Common.MessageButtons button, uDPI.Common.MessageType messageType)
@@ -230,6 +239,10 @@ namespace DeviceGD88Series.UI
             }
 
             string result = this._UDtmUIConnector.ShowUserDialog(strMessageBoxDetail);
+            if (string.IsNullOrEmpty(result))
+            {
+                return uDPI.Common.MessageBoxResult.SystemError;
+            }
             return (MessageBoxResult)Enum.Parse(typeof(MessageBoxResult), result);
         }
 
@@ -252,6 +265,10 @@ namespace DeviceGD88Series.UI
             }
 
             string result = this._UDtmUIConnector.ShowUserDialog(strMessageBoxDetail);
+            if (string.IsNullOrEmpty(result))
+            {
+                return defaultResult;
+            }
             return (MessageBoxResult)Enum.Parse(typeof(MessageBoxResult), result);
         }
 
@@ -474,7 +491,7 @@ namespace DeviceGD88Series.UI
         /// </summary>
         public bool IsObserver()
         {
-            if (_DtmInfo.UserInfo.FDTUserInformation.UserLevel == uDTM.DataTypes.UserLevel.Observer)
+            if (_DtmInfo?.UserInfo?.FDTUserInformation?.UserLevel == uDTM.DataTypes.UserLevel.Observer)
             {
                 return true;
             }

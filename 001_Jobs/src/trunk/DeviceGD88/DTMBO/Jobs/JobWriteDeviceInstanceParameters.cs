@@ -43,12 +43,13 @@ namespace DeviceGD88Series.DTMBO.Jobs
             _ExportItemMap = exportItemMap;
         }
 
-        public JobWriteDeviceInstanceParameters(Guid jobId, IJobManager jobManager, IServerDevice serverDevice, ILogger logger, DtmItemList writeRequests)
+        public JobWriteDeviceInstanceParameters(Guid jobId, IJobManager jobManager, Dictionary<string, string> exportItemMap, IServerDevice serverDevice, ILogger logger, DtmItemList writeRequests)
             : base(jobId, jobManager)
         {
             this._Device = serverDevice;
             this._Log = logger;
             this._DtmItemList = writeRequests;
+            this._ExportItemMap = exportItemMap;
         }
         #endregion // Constructors
 
@@ -72,7 +73,8 @@ namespace DeviceGD88Series.DTMBO.Jobs
                 string id = item.Id;
                 DateTime timeStamp = DateTime.Parse(DateTime.Now.ToString("yyyy-MM-ddTHH:mm:ss"));
 
-                string variableName = _ExportItemMap[id];
+                string variableName = null;
+                _ExportItemMap.TryGetValue(id, out variableName);
 
                 // Get the variable definition from the FDADevice.
                 VariableDefinition varibleDefinition = _Device.FDADeviceConfiguration.GetVariableDefinition(variableName);
@@ -106,9 +108,9 @@ namespace DeviceGD88Series.DTMBO.Jobs
                 IAsyncResult result = _Device.Write(oc, writeSpecifier, delegate(DpiList<WriteResult> itemResult)
                 {
                     WriteResult badStatus = itemResult.Find(delegate(WriteResult W) { return W.IsStatusBad(); });
-                    if (badStatus != null && badStatus.DiagnosticInfo != null)
+                    if (badStatus != null)
                     {
-                        string errorMsg = string.Format("Device return statusCode {0}, Message {1}", badStatus.StatusCode, badStatus.DiagnosticInfo.ErrorText.Text);
+                        string errorMsg = string.Format("Device return statusCode {0}, Message {1}", badStatus.StatusCode, badStatus.DiagnosticInfo?.ErrorText.Text);
                         returnDetailResponse.DtmItem.Add(
                                         DtmItem.GetDtmItem(id,
                                         new TimeData() { Time = timeStamp },
@@ -154,6 +156,11 @@ namespace DeviceGD88Series.DTMBO.Jobs
 
                 if (result != null) { result.AsyncWaitHandle.WaitOne(); }
             }//forloop
+
+            if (!_AsyncResult.IsCompleted)
+            {
+                (_AsyncResult as AsyncOperation<Object>).Complete(returnDetailResponse);
+            }
         }
 
 
