@@ -46,9 +46,9 @@ namespace DeviceGD88Series.BL
                 _Log.Error("BasicSetupDeviceImageChange :: ChangeDeviceImage : _WidgetController is Null");
                 return;
             }
-            var readFunc = new DpiList<ReadSpecifier>();
-            readFunc.Add(new ReadSpecifier("Model_data"));
-            _WidgetController.ReadAsync(new OperationContext { OperationMode = OperationMode.Normal }, readFunc, delegate (DpiList<ReadResult> readResponse)
+            var readSpecifiers = new DpiList<ReadSpecifier>();
+            readSpecifiers.Add(new ReadSpecifier("Model_data"));
+            _WidgetController.ReadAsync(new OperationContext { OperationMode = OperationMode.Normal }, readSpecifiers, delegate (DpiList<ReadResult> readResponse)
             {
                 if (readResponse == null)
                 {
@@ -68,23 +68,23 @@ namespace DeviceGD88Series.BL
                     return;
                 }
                 var defaultControl = _WidgetController.GetControl("GDDefaultLayout");//default
-                var sddcLayout = _WidgetController.GetControl("GDFLayout");
-                var sdnpLayout = _WidgetController.GetControl("GDKLayout");
-                if (sddcLayout == null || sdnpLayout == null || defaultControl == null)
+                var f88Layout = _WidgetController.GetControl("GDFLayout");
+                var k88Layout = _WidgetController.GetControl("GDKLayout");
+                if (f88Layout == null || k88Layout == null || defaultControl == null)
                 {
-                    _Log.Error("BasicSetupDeviceImageChange :: ChangeDeviceImage : sddcLayout or sdnpLayout or sdspLayout or sdghLayout is null.");
+                    _Log.Error("BasicSetupDeviceImageChange :: ChangeDeviceImage : f88Layout or k88Layout or defaultControl is null.");
                     return;
                 }
-                sddcLayout.Visible = false;
-                sdnpLayout.Visible = false;
+                f88Layout.Visible = false;
+                k88Layout.Visible = false;
                 if (deviceModelType.Equals(DeviceModel.F88Model))
                 {
-                    sddcLayout.Visible = true;
+                    f88Layout.Visible = true;
                     defaultControl.Visible = false;
                 }
                 else
                 {
-                    sdnpLayout.Visible = true;
+                    k88Layout.Visible = true;
                     defaultControl.Visible = false;
                 }
             });

@@ -59,15 +59,15 @@ namespace DeviceGD88Series.BL
         /// </summary>
         private void UpdateDTMHeaderImage()
         {
-            var readFunc = new DpiList<ReadSpecifier>();
-            readFunc.Add(new ReadSpecifier("Model_data"));
+            var readSpecifiers = new DpiList<ReadSpecifier>();
+            readSpecifiers.Add(new ReadSpecifier("Model_data"));
 
             if (_WidgetController == null)
             {
                 _Log.Error("HeaderDeviceImageMediator :: UpdateDTMHeaderImage : _WidgetController is Null");
                 return;
             }
-            _WidgetController.ReadAsync(new OperationContext { OperationMode = OperationMode.Normal }, readFunc, delegate (DpiList<ReadResult> readResponse)
+            _WidgetController.ReadAsync(new OperationContext { OperationMode = OperationMode.Normal }, readSpecifiers, delegate (DpiList<ReadResult> readResponse)
             {
                 if (readResponse == null)
                 {
