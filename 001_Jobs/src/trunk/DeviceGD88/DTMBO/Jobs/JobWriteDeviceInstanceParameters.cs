@@ -77,9 +77,9 @@ namespace DeviceGD88Series.DTMBO.Jobs
                 _ExportItemMap.TryGetValue(id, out variableName);
 
                 // Get the variable definition from the FDADevice.
-                VariableDefinition varibleDefinition = _Device.FDADeviceConfiguration.GetVariableDefinition(variableName);
+                VariableDefinition variableDefinition = _Device.FDADeviceConfiguration.GetVariableDefinition(variableName);
 
-                if (varibleDefinition == null)
+                if (variableDefinition == null)
                 {
                     returnDetailResponse.DtmItem.Add(
                         DtmItem.GetDtmItem(id,
@@ -94,10 +94,10 @@ namespace DeviceGD88Series.DTMBO.Jobs
                     continue;
                 }
 
-                DataValue dataValue = GetDataValue(varibleDefinition, item.Variant);
+                DataValue dataValue = GetDataValue(variableDefinition, item.Variant);
 
                 var writeSpecifier = new DpiList<WriteSpecifier>();
-                writeSpecifier.Add(new WriteSpecifier(varibleDefinition.Name, dataValue));
+                writeSpecifier.Add(new WriteSpecifier(variableDefinition.Name, dataValue));
 
                 OperationContext oc = new OperationContext()
                 {
@@ -134,7 +134,7 @@ namespace DeviceGD88Series.DTMBO.Jobs
 
                     if (dataType == FdtDataType.Enumeraion || dataType == FdtDataType.ENUMERATOR)
                     {
-                        valueToSet = GetEnumeratorVariable(varibleDefinition.Name, dataValue.Value);
+                        valueToSet = GetEnumeratorVariable(variableDefinition.Name, dataValue.Value);
                     }
 
                     Variant var = Variant.GetVariant(dataType, valueToSet);
@@ -320,8 +320,8 @@ namespace DeviceGD88Series.DTMBO.Jobs
                 return enumeratorVariable;
             }
 
-            EnumerationDefinition enumDeff = _Device.FDADeviceConfiguration.GetEnumeration(varDef.Enum);
-            if (enumDeff == null)
+            EnumerationDefinition enumDefinition = _Device.FDADeviceConfiguration.GetEnumeration(varDef.Enum);
+            if (enumDefinition == null)
             {
                 _Log.Error(string.Format("JobGetParameter::GetEnumeratorVariable:Failed to create the EnumeratorVariable, unable to get Enumeration Definition for the variable {0}", name), LogType.CONSOLE_AND_LOGFILE);
                 return enumeratorVariable;
@@ -331,13 +331,13 @@ namespace DeviceGD88Series.DTMBO.Jobs
             enumeratorVariable.EnumeratorEntries = new EnumeratorEntries();
             enumeratorVariable.EnumeratorEntries.EnumeratorEntry = new List<EnumeratorEntry>();
 
-            foreach (IConfigurationElement enumItem in enumDeff.Children)
+            foreach (IConfigurationElement enumItem in enumDefinition.Children)
             {
                 EnumItemDefinition childEnumItem = (EnumItemDefinition)enumItem;
 
                 EnumeratorEntry entry = new EnumeratorEntry()
                     {
-                        Name = enumDeff.Name,
+                        Name = enumDefinition.Name,
                         Index = Convert.ToUInt32(childEnumItem.Value)
                     };
 
