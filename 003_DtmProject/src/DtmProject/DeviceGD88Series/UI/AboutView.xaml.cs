@@ -54,7 +54,7 @@ namespace DeviceGD88Series.UI
 
             if (!initialized)
             {
-                _Log.Error(string.Format("AboutView::Initialize: Failed to initialize About View, failed to get string for {0} and {1}", LABEL_HEADER, LABEL_VIRTUAL_VERSION));
+                _Log.Error(string.Format("AboutView::Initialize: Failed to initialize About View, failed to get string for {0} and {1}", LABEL_HEADER, LABEL_VERSION));
                 return initialized;
             }
 
@@ -67,7 +67,7 @@ namespace DeviceGD88Series.UI
         private bool ApplyLabel()
         {
             deviceName.Text = _Device.ResourceProvider.GetString(LABEL_HEADER);
-            version.Text = _Device.ResourceProvider.GetString(LABEL_VIRTUAL_VERSION);
+            version.Text = _Device.ResourceProvider.GetString(LABEL_VERSION);
             return true;
         }
 
@@ -146,7 +146,7 @@ namespace DeviceGD88Series.UI
         /// <summary>
         /// Resource key of the device version header.
         /// </summary>
-        private const string LABEL_VIRTUAL_VERSION = "res_headerDeviceVersion";
+        private const string LABEL_VERSION = "res_headerDeviceVersion";
 
         /// <summary>
         /// A private variable needed to log GD88 DDU

@@ -39,7 +39,7 @@ namespace DeviceGD88Series.UI
         /// </summary>
         private IFdtContainer _FdtContainer;
         private UIDeviceModel _UIDeviceModel;
-        private OperationMode _OpreationMode;
+        private OperationMode _OperationMode;
         private System.Windows.Forms.Panel panel;
 
         #endregion
@@ -94,12 +94,12 @@ namespace DeviceGD88Series.UI
                 return result;
             }
 
-            var tbc = this._UIDeviceModel.GetDtmBOConnector();
+            var dtmBOConnector = this._UIDeviceModel.GetDtmBOConnector();
 
             int nMode = Convert.ToInt32(OperationMode.Offline);
 
             //to get the available menu names
-            string availableMenus = _DtmUIConnector.OnActiveXInit(invokeId, functionCall, tbc, ref _FdtContainer, ref nMode);
+            string availableMenus = _DtmUIConnector.OnActiveXInit(invokeId, functionCall, dtmBOConnector, ref _FdtContainer, ref nMode);
 
             if (string.IsNullOrEmpty(availableMenus))
             {
@@ -107,7 +107,7 @@ namespace DeviceGD88Series.UI
                 return false;
             }
 
-            this._OpreationMode = (OperationMode)Enum.Parse(typeof(OperationMode), nMode.ToString());
+            this._OperationMode = (OperationMode)Enum.Parse(typeof(OperationMode), nMode.ToString());
             // to get the DTMInfo
             string dtmInfo = _DtmUIConnector.GetDtmInfo();
             if (dtmInfo == null)
@@ -118,7 +118,7 @@ namespace DeviceGD88Series.UI
             this._DtmInfo = Serializer<DtmInfo>.Deserialize(dtmInfo);
 
             //Set the Operation Mode
-            _UIDeviceModel.OperationMode = _OpreationMode;
+            _UIDeviceModel.OperationMode = _OperationMode;
 
             // Initialize the UI with device
             IAsyncResult callBack = _UIDeviceModel.BeginLoadDeviceUI(
@@ -131,7 +131,7 @@ namespace DeviceGD88Series.UI
                     {
                         return;
                     }
-                    this._View = view as global::DeviceGD88Series.Controls.IDeviceUIView;
+                    this._View = view as IDeviceUIView;
                     this._ElementHost = new DTMUIElementHost { Child = (this._View as System.Windows.FrameworkElement), Dock = System.Windows.Forms.DockStyle.Fill };
                     this.panel.Controls.Add(this._ElementHost);
                     this._View.Close += OnClose;
@@ -155,7 +155,7 @@ namespace DeviceGD88Series.UI
             // Inform View so it can also prepare for release.
             if (_ElementHost != null && _ElementHost.Child != null)
             {
-                var ui = _ElementHost.Child as global::DeviceGD88Series.Controls.IDeviceUIView;
+                var ui = _ElementHost.Child as IDeviceUIView;
                 ui?.PrepareToRelease();
             }
 

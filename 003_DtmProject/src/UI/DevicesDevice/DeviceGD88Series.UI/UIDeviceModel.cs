@@ -152,7 +152,7 @@ namespace DeviceGD88Series.UI
                 _ProgressBar.Dispatcher.BeginInvoke(System.Windows.Threading.DispatcherPriority.Background, new Action(() =>
                 {
                     //Create Device instance
-                    IntializeDevice(dtmInfo);
+                    InitializeDevice(dtmInfo);
 
                     if (menu == "About")
                     {
@@ -233,7 +233,7 @@ namespace DeviceGD88Series.UI
         /// Initialize the device
         /// </summary>
         /// <returns></returns>
-        private bool IntializeDevice(DtmInfo dtmInfo)
+        private bool InitializeDevice(DtmInfo dtmInfo)
         {
             // Set dtm info
             this._DtmInfo = dtmInfo;
@@ -247,14 +247,14 @@ namespace DeviceGD88Series.UI
 
             if (_Device == null)
             {
-                this._Log.Error("UIDeviceModel::IntializeDevice:Failed to create the IClient Device instance, devicefactory return null", LogType.Error);
+                this._Log.Error("UIDeviceModel::InitializeDevice:Failed to create the IClient Device instance, devicefactory return null", LogType.Error);
                 return false;
             }
 
             bool bResult = _Device.Initialize();
             if (!bResult)
             {
-                this._Log.Error("UIDeviceModel :: IntializeDevice: Build Device Failed.", LogType.Error);
+                this._Log.Error("UIDeviceModel :: InitializeDevice: Build Device Failed.", LogType.Error);
             }
             return bResult;
         }
@@ -264,12 +264,12 @@ namespace DeviceGD88Series.UI
 
         public void Dispose()
         {
-            Disposable(true);
+            Dispose(true);
         }
 
-        private void Disposable(bool IsDisposable)
+        private void Dispose(bool isDisposable)
         {
-            if (IsDisposable)
+            if (isDisposable)
             {
                 if (_View != null)
                 {
