@@ -410,7 +410,7 @@ namespace DeviceGD88Series.UI
 
             string readResultString = string.Empty;
             _UDtmUIConnector.Read(strReadContext, strItemsToRead, ref readResultString);
-            DpiList<ReadResult> result = Serializer<DpiList<ReadResult>>.Deserialize(readResultString) as DpiList<ReadResult>;
+            DpiList<ReadResult> result = Serializer<DpiList<ReadResult>>.Deserialize(readResultString);
             if(result != null)
             {
                 readResults = result;
@@ -445,7 +445,7 @@ namespace DeviceGD88Series.UI
                 return;
             }
             _UDtmUIConnector?.Write(strWriteContext, strItemsToWrite, ref writeResultString);
-            DpiList<WriteResult> result = Serializer<DpiList<WriteResult>>.Deserialize(writeResultString) as DpiList<WriteResult>;
+            DpiList<WriteResult> result = Serializer<DpiList<WriteResult>>.Deserialize(writeResultString);
             if (result != null)
             {
                 resultCollection = result;
